@@ -61,6 +61,22 @@ namespace PriraRo.Tests
         }
 
         [Fact]
+        public void PageMessagesToggleMaximizedAndRememberTheUsername()
+        {
+            using (BrowserForm form = Tray.Start("tray"))
+            {
+                Tray.Call(form, "OnBrowserConsoleMessage", null, new ConsoleMessageEventArgs("requestFullscreen"));
+                Assert.Equal(FormWindowState.Maximized, form.WindowState);
+                Tray.Call(form, "OnBrowserConsoleMessage", null, new ConsoleMessageEventArgs("exitFullscreen"));
+                Assert.Equal(FormWindowState.Normal, form.WindowState);
+
+                Tray.Call(form, "OnBrowserConsoleMessage", null, new ConsoleMessageEventArgs("Remember username: ann:admin"));
+
+                Assert.Contains("<RememberName>ann:admin</RememberName>", File.ReadAllText(Tray.Settings));
+            }
+        }
+
+        [Fact]
         public void HelpAndProductPopupsGoToTheSystemBrowserAndLeavingTheConsoleToo()
         {
             using (BrowserForm form = Tray.Start("tray"))

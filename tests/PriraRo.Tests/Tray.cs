@@ -48,16 +48,24 @@ namespace PriraRo.Tests
             }
         }
 
-        /// <summary>Starts the tray with no settings, no error log and nothing opened.</summary>
-        public static BrowserForm Start(params string[] args)
+        /// <summary>
+        /// Starts the tray with the given settings (none by default), no error log and nothing
+        /// opened.
+        /// </summary>
+        public static BrowserForm Start(string args, string settings = null)
         {
             File.Delete(Settings);
             File.Delete(Path.Combine(Dir, "Tray", "app_errors.log"));
             File.Delete(Opened);
-            return new BrowserForm(string.Join(" ", args));
+            if (settings != null)
+            {
+                File.WriteAllText(Settings, settings);
+            }
+
+            return new BrowserForm(args);
         }
 
-        public static void Pump(Func<bool> until, int seconds = 10)
+        public static void Pump(Func<bool> until, double seconds = 10)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
             while (!until() && DateTime.Now < end)

@@ -110,13 +110,8 @@ namespace PriraRo.Tests
         [Fact]
         public void WindowLayoutIsRestoredAtLeast800x600OnTheScreenAndSavedOnResize()
         {
-            using (Tray.Start("tray"))
-            {
-            }
-            File.WriteAllText(Tray.Settings, "<GUI_Administrator><WindowLocation>5000 , -40</WindowLocation>" +
-                "<WindowSize>500,400</WindowSize><WindowMaximized>0</WindowMaximized></GUI_Administrator>");
-
-            using (BrowserForm form = new BrowserForm("tray"))
+            using (BrowserForm form = Tray.Start("tray", "<GUI_Administrator><WindowLocation>5000 , -40</WindowLocation>" +
+                "<WindowSize>500,400</WindowSize><WindowMaximized>0</WindowMaximized></GUI_Administrator>"))
             {
                 Rectangle screen = Screen.PrimaryScreen.Bounds;
                 Assert.Equal(new Size(800, 600), form.Size);

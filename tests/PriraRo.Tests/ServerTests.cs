@@ -1,0 +1,216 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using CefSharp;
+using CefSharp.WinForms;
+using Xunit;
+
+namespace PriraRo.Tests
+{
+    /// <summary>
+    /// Jobs that talk to the server stand-in beside the tray, through /dev/shm as the host holds it.
+    /// </summary>
+    public class ServerTests : IDisposable
+    {
+        private static readonly string Shm = "/dev/shm/" + SharedMemory.Host.Name;
+        private static readonly string ServerSettings = Path.Combine(Tray.Dir, "Data", "_ADMINISTRATOR", "settings.xml");
+
+        static ServerTests()
+        {
+            SharedMemory.Host.HoldInBackground();
+        }
+
+        public ServerTests()
+        {
+            StopServer();
+            File.Delete(ServerSettings);
+        }
+
+        public void Dispose()
+        {
+            StopServer();
+            File.Delete(ServerSettings);
+        }
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        private static extern uint RegisterWindowMessage(string lpString);
+
+        private static bool Running => Process.GetProcessesByName("GARRAVIAServer").Length > 0;
+
+        /// <summary>Writes "shutdown" into the shared memory as the tray does, and waits for the end.</summary>
+        private static void StopServer()
+        {
+            if (File.Exists(Shm))
+            {
+                using (BinaryWriter writer = new BinaryWriter(new FileStream(Shm, FileMode.Open, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete)))
+                {
+                    writer.Write("shutdown");
+                }
+            }
+            Tray.Pump(() => !Running && !File.Exists(Shm));
+            Tray.Pump(() => false, 0.3);
+        }
+
+        private static void Configure(string administrator)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(ServerSettings));
+            File.WriteAllText(ServerSettings, "<Administrator>" + administrator + "</Administrator>");
+        }
+
+        private static string Page(BrowserForm form)
+        {
+            ChromiumWebBrowser browser = Tray.Get<ChromiumWebBrowser>(form, "browser");
+            Tray.Pump(() => browser.Text.Contains("</html>"));
+            return browser.Text;
+        }
+
+        private static bool IconIs(BrowserForm form, string name)
+        {
+            Icon expected = (Icon)typeof(BrowserForm).Assembly.GetType("PriraRo.Properties.Resources")
+                .GetProperty(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            return Tray.Get<NotifyIcon>(form, "notifyIconTray").Icon.ToBitmap().GetPixel(8, 8) == expected.ToBitmap().GetPixel(8, 8);
+        }
+
+        [Fact]
+        public void StartWithoutTrayStartsTheServerAndOpensTheConsoleWithTheRememberedName()
+        {
+            using (BrowserForm form = Tray.Start("", "<GUI_Administrator><RememberName>bob</RememberName></GUI_Administrator>"))
+            {
+                string page = Page(form);
+
+                Assert.True(Running);
+                Assert.True(form.Visible);
+                Assert.Contains("Path: /</p>", page);
+                Assert.Contains("Query: name=bob&amp;lang=English", page);
+            }
+        }
+
+        [Fact]
+        public void TheOldUiOpensItsLoginPageWithTheFileNameAndTakesItsLanguageMessage()
+        {
+            Configure("<OldAdminUI>1</OldAdminUI>");
+            using (BrowserForm form = Tray.Start(""))
+            {
+                Assert.Contains("Path: /admin_login.html</p>\n<p>Query: name=&amp;lang=english", Page(form));
+
+                Tray.Call(form, "OnBrowserConsoleMessage", null, new ConsoleMessageEventArgs("Language changed to: german"));
+
+                Assert.Equal("Beenden", Tray.Get<ToolStripMenuItem>(form, "exitToolStripMenuItem").Text);
+            }
+        }
+
+        [Fact]
+        public void TheRegisteredMessageAndADoubleClickOpenTheConsole()
+        {
+            using (BrowserForm form = Tray.Start("tray"))
+            {
+                Message message = Message.Create(IntPtr.Zero, (int)RegisterWindowMessage("PriraRoMessageIdentifier"), IntPtr.Zero, IntPtr.Zero);
+                Tray.Call(form, "WndProc", message);
+                Assert.Contains("lang=English", Page(form));
+                Assert.True(form.Visible);
+
+                form.Close();
+                Assert.False(form.Visible);
+                Assert.False(form.IsDisposed);
+                Tray.Get<ChromiumWebBrowser>(form, "browser").LoadHtml("");
+
+                Tray.Call(form, "notifyIconTray_MouseDoubleClick", null, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0));
+
+                Assert.Contains("lang=English", Page(form));
+                Assert.True(form.Visible);
+            }
+        }
+
+        [Fact]
+        public void TheMenuStopsAndStartsTheServer()
+        {
+            using (BrowserForm form = Tray.Start("tray"))
+            {
+                Tray.Click(form, "startStopServerToolStripMenuItem");
+                Tray.Pump(() => File.Exists(Shm));
+                Assert.True(Running);
+
+                Tray.Pump(() => false, 0.5);
+                Tray.Click(form, "startStopServerToolStripMenuItem");
+                Tray.Pump(() => !Running);
+
+                Assert.False(Running);
+                Tray.Call(form, "contextMenuTray_Opening", null, new System.ComponentModel.CancelEventArgs());
+                Assert.Equal("Start Server", Tray.Get<ToolStripMenuItem>(form, "startStopServerToolStripMenuItem").Text);
+            }
+        }
+
+        [Fact]
+        public void StoppingWithoutTheSharedMemoryRaisesTheApplicationException()
+        {
+            using (BrowserForm form = Tray.Start("tray"))
+            {
+                ApplicationException error = Assert.Throws<ApplicationException>(() => Tray.Call(form, "StopServer"));
+
+                Assert.Contains("GARRAVIAServer.exe", error.Message);
+            }
+        }
+
+        [Fact]
+        public void TheStatusShowsInTheLabelsTooltipAndIconAndFollowsThePort()
+        {
+            using (BrowserForm form = Tray.Start(""))
+            {
+                Page(form);
+                Tray.Pump(() => Tray.Get<Label>(form, "label2").Text.EndsWith("Total 1"));
+
+                Assert.StartsWith("Running time: 0:00:", Tray.Get<Label>(form, "label1").Text);
+                Assert.Equal("Sessions: Current 0;  24 hrs 1;  Total 1", Tray.Get<Label>(form, "label2").Text);
+                Assert.Matches(@"^Downloaded: \d+ Bytes \(1 files\);  Uploaded: \d+ Bytes \(0 files\)$", Tray.Get<Label>(form, "label3").Text);
+                Tray.Pump(() => IconIs(form, "logo"));
+                Assert.Equal("Down: 0 Bytes/s ; Up: 0 Bytes/s ; Sessions: 0", Tray.Get<NotifyIcon>(form, "notifyIconTray").Text);
+                Assert.True(IconIs(form, "logo"));
+
+                StopServer();
+                Configure("<HttpPort>5477</HttpPort>");
+                Tray.Get<ChromiumWebBrowser>(form, "browser").LoadHtml("");
+                Tray.Click(form, "startStopServerToolStripMenuItem");
+
+                Assert.Contains("Query: lang=English", Page(form));
+            }
+        }
+
+        [Fact]
+        public void TheIconShowsStopProgressUserAndOccupancy()
+        {
+            TcpListener taken = new TcpListener(System.Net.IPAddress.Loopback, 5478);
+            using (BrowserForm form = Tray.Start("tray"))
+            {
+                Tray.Pump(() => IconIs(form, "stop"));
+                Assert.True(IconIs(form, "stop"));
+
+                Tray.Click(form, "startStopServerToolStripMenuItem");
+                Tray.Pump(() => File.Exists(Shm));
+                Tray.Pump(() => false, 0.3);
+                using (TcpClient session = new TcpClient("127.0.0.1", 5466))
+                {
+                    NetworkStream stream = session.GetStream();
+                    Tray.Pump(() => { stream.WriteByte(32); return IconIs(form, "progress"); });
+                    Assert.True(IconIs(form, "progress"));
+
+                    Tray.Pump(() => IconIs(form, "user"));
+                    Assert.True(IconIs(form, "user"));
+                }
+
+                StopServer();
+                taken.Start();
+                Configure("<HttpPort>5478</HttpPort>");
+                Tray.Click(form, "startStopServerToolStripMenuItem");
+                Tray.Pump(() => IconIs(form, "occupancy"));
+
+                Assert.True(IconIs(form, "occupancy"));
+                taken.Stop();
+            }
+        }
+    }
+}
