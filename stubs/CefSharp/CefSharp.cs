@@ -44,16 +44,12 @@ namespace CefSharp
 
     public interface IWebBrowser
     {
-        void Load(string url);
         void Reload();
     }
 
     public enum KeyType
     {
-        RawKeyDown = 0,
-        KeyDown,
-        KeyUp,
-        Char
+        RawKeyDown = 0
     }
 
     [System.Flags]
@@ -64,13 +60,7 @@ namespace CefSharp
 
     public enum WindowOpenDisposition
     {
-        Unknown = 0,
-        CurrentTab,
-        SingletonTab,
-        NewForegroundTab,
-        NewBackgroundTab,
-        NewPopup,
-        NewWindow
+        NewPopup = 7
     }
 
     public enum CefJsDialogType
@@ -82,7 +72,6 @@ namespace CefSharp
 
     public enum CefErrorCode
     {
-        None = 0,
         Failed = -2,
         Aborted = -3,
         ConnectionRefused = -102

@@ -105,6 +105,20 @@ namespace PriraRo.Tests
         }
 
         [Fact]
+        public void WithTheSystemBrowserChosenTheConsoleOpensThere()
+        {
+            Assert.SkipUnless(Tray.SystemBrowserWorks, Tray.NoSystemBrowser);
+            using (BrowserForm form = Tray.Start("tray", "<GUI_Administrator><UseSystemBrowser>1</UseSystemBrowser></GUI_Administrator>"))
+            {
+                Tray.Click(form, "startAdministratorToolStripMenuItem");
+
+                Assert.Equal("http://127.0.0.1:5466?lang=English", Tray.WaitOpened());
+                Assert.True(Running);
+                Assert.False(form.Visible);
+            }
+        }
+
+        [Fact]
         public void TheRegisteredMessageAndADoubleClickOpenTheConsole()
         {
             using (BrowserForm form = Tray.Start("tray"))
