@@ -250,7 +250,11 @@ static void publish(char *map, double started, int port, int listener_error, int
         listener_error, old_ui, port);
     /* Spaces after the root element keep the 4096 bytes that the tray reads well-formed XML. */
     memset(status + size, ' ', MAP_SIZE - size);
-    memcpy(map, status, MAP_SIZE);
+    /* Checked again just before the write, so that a shutdown written meanwhile is not lost. */
+    if (memcmp(map, "\x08shutdown", 9) != 0)
+    {
+        memcpy(map, status, MAP_SIZE);
+    }
 }
 
 int main(void)

@@ -52,7 +52,8 @@ namespace PriraRo.Tests
                     writer.Write("shutdown");
                 }
             }
-            Tray.Pump(() => !Running && !File.Exists(Shm));
+            Tray.Pump(() => !Running && !File.Exists(Shm), 5);
+            Assert.False(Running, "the server did not end on shutdown");
             Tray.Pump(() => false, 0.3);
         }
 
@@ -201,7 +202,7 @@ namespace PriraRo.Tests
             using (BrowserForm form = Tray.Start("tray"))
             {
                 Tray.Pump(() => IconIs(form, "stop"));
-                Assert.True(IconIs(form, "stop"));
+                Assert.True(IconIs(form, "stop"), "stop");
 
                 Tray.Click(form, "startStopServerToolStripMenuItem");
                 Tray.Pump(() => File.Exists(Shm));
@@ -210,10 +211,10 @@ namespace PriraRo.Tests
                 {
                     NetworkStream stream = session.GetStream();
                     Tray.Pump(() => { stream.WriteByte(32); return IconIs(form, "progress"); });
-                    Assert.True(IconIs(form, "progress"));
+                    Assert.True(IconIs(form, "progress"), "progress");
 
                     Tray.Pump(() => IconIs(form, "user"));
-                    Assert.True(IconIs(form, "user"));
+                    Assert.True(IconIs(form, "user"), "user");
                 }
 
                 StopServer();
@@ -222,7 +223,7 @@ namespace PriraRo.Tests
                 Tray.Click(form, "startStopServerToolStripMenuItem");
                 Tray.Pump(() => IconIs(form, "occupancy"));
 
-                Assert.True(IconIs(form, "occupancy"));
+                Assert.True(IconIs(form, "occupancy"), "occupancy");
                 taken.Stop();
             }
         }
