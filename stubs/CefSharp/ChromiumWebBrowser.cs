@@ -38,6 +38,7 @@ namespace CefSharp.WinForms
         public ILifeSpanHandler LifeSpanHandler { get; set; }
 
         public event EventHandler IsBrowserInitializedChanged;
+        // No JavaScript runs here, so no page ever writes to the console.
         public event EventHandler<ConsoleMessageEventArgs> ConsoleMessage;
         public event EventHandler<LoadErrorEventArgs> LoadError;
 
