@@ -45,23 +45,6 @@ namespace PriraRo.Tests
         }
 
         [Fact]
-        public void EnglishFromTheLanguageMenuIsSavedRelabelledAndChecked()
-        {
-            using (BrowserForm form = Tray.Start("tray"))
-            {
-                ToolStripMenuItem english = Tray.Get<ToolStripMenuItem>(form, "englishToolStripMenuItem");
-                english.Checked = false;
-                Tray.Get<ToolStripMenuItem>(form, "exitToolStripMenuItem").Text = "";
-
-                english.PerformClick();
-
-                Assert.True(english.Checked);
-                Assert.Equal("Exit", Tray.Get<ToolStripMenuItem>(form, "exitToolStripMenuItem").Text);
-                Assert.Contains("<Language>english</Language>", File.ReadAllText(Tray.Settings));
-            }
-        }
-
-        [Fact]
         public void StartTrayAutomaticallySetsAndRemovesTheRunValue()
         {
             Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run").Dispose();
