@@ -715,7 +715,7 @@ namespace PriraRo
                 using (BinaryReader reader = new BinaryReader(stream))
                 {
                     byte[] buffer = reader.ReadBytes(4096); // Read the first 4KB page
-                    str_map_info = Encoding.UTF8.GetString(buffer);
+                    str_map_info = Encoding.UTF8.GetString(buffer).Split('\0')[0];
                 }
             }
             catch (FileNotFoundException)
@@ -730,7 +730,7 @@ namespace PriraRo
                     using (BinaryReader reader = new BinaryReader(stream))
                     {
                         byte[] buffer = reader.ReadBytes(4096); // Read the first 4KB page
-                        str_map_info = Encoding.UTF8.GetString(buffer);
+                        str_map_info = Encoding.UTF8.GetString(buffer).Split('\0')[0];
                     }
                 }
                 catch (FileNotFoundException) { }
@@ -1041,9 +1041,11 @@ namespace PriraRo
                 {
                     await ReadServerStatus();
                
-                    notifyIconTray.Text = _lang.GetLang(Lang.LangItem.rfDownload) + ": " + _str_down_speed + " ; " +
+                    string str_hint = _lang.GetLang(Lang.LangItem.rfDownload) + ": " + _str_down_speed + " ; " +
                                             _lang.GetLang(Lang.LangItem.rfUpload) + ": " + _str_up_speed + " ; " +
                                             _lang.GetLang(Lang.LangItem.rfSessions) + ": " + _str_current_session;
+                    // A tray tooltip holds at most 63 characters.
+                    notifyIconTray.Text = str_hint.Length > 63 ? str_hint.Substring(0, 63) : str_hint;
 
                     label1.Text = string.Format("{0}: {1}", _lang.GetLang(Lang.LangItem.rfRunningTime),
                                                             _str_running_time);

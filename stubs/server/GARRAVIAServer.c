@@ -248,8 +248,8 @@ static void publish(char *map, double started, int port, int listener_error, int
         current_sessions, max_sessions, last24hour_sessions(), total_sessions,
         down_speed, down_bytes, down_files, up_speed, up_bytes, up_files,
         listener_error, old_ui, port);
-    /* Spaces after the root element keep the 4096 bytes that the tray reads well-formed XML. */
-    memset(status + size, ' ', MAP_SIZE - size);
+    /* Zero bytes fill the rest of the 4096 bytes, as in a fresh mapping. */
+    memset(status + size, 0, MAP_SIZE - size);
     /* Checked again just before the write, so that a shutdown written meanwhile is not lost. */
     if (memcmp(map, "\x08shutdown", 9) != 0)
     {

@@ -10,7 +10,7 @@ namespace PriraRo.Tests
     public class LanguageTests
     {
         [Fact]
-        public void EveryLanguageFileHasEveryItemAndATooltipThatFits()
+        public void EveryLanguageFileHasEveryItem()
         {
             string[] files = Directory.GetFiles(Path.Combine(Tray.Dir, "Tray", "lang"), "*.lng");
             Assert.Equal(15, files.Length);
@@ -20,9 +20,6 @@ namespace PriraRo.Tests
                 lang.LoadLang(Path.GetFileName(file));
 
                 Assert.All(Enum.GetValues(typeof(Lang.LangItem)).Cast<Lang.LangItem>(), item => Assert.NotEqual("", lang.GetLang(item)));
-                string tooltip = lang.GetLang(Lang.LangItem.rfDownload) + ": 999999 Bytes/s ; " + lang.GetLang(Lang.LangItem.rfUpload) +
-                    ": 999999 Bytes/s ; " + lang.GetLang(Lang.LangItem.rfSessions) + ": 999";
-                Assert.True(tooltip.Length <= 63, file);
             }
         }
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Windows.Forms;
 using CefSharp;
 using CefSharp.WinForms;
@@ -192,6 +193,57 @@ namespace PriraRo.Tests
                 Tray.Click(form, "startStopServerToolStripMenuItem");
 
                 Assert.Contains("Query: lang=English", Page(form));
+            }
+        }
+
+        /// <summary>Writes a status into the shared memory as a server does, zero bytes after it.</summary>
+        private static void Publish(string status)
+        {
+            byte[] bytes = new byte[4096];
+            Encoding.UTF8.GetBytes(status, 0, status.Length, bytes, 0);
+            using (FileStream shm = new FileStream(Shm, FileMode.Open, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete))
+            {
+                shm.Write(bytes, 0, bytes.Length);
+            }
+        }
+
+        private static void Signal(Process server, string signal)
+        {
+            Process.Start("kill", "-" + signal + " " + server.Id).WaitForExit();
+        }
+
+        [Fact]
+        public void TheConsoleWaitsForAStatusInANewMappingAndALongTooltipIsCut()
+        {
+            using (BrowserForm form = Tray.Start("tray", "<GUI_Administrator><Language>spanish</Language></GUI_Administrator>"))
+            {
+                Tray.Click(form, "startStopServerToolStripMenuItem");
+                Tray.Pump(() => File.Exists(Shm));
+                Process server = Process.GetProcessesByName("GARRAVIAServer")[0];
+                Signal(server, "STOP");
+                try
+                {
+                    Publish("");
+                    Tray.Click(form, "startAdministratorToolStripMenuItem");
+                    Tray.Pump(() => form.Visible, 1);
+                    Assert.False(form.Visible);
+
+                    Publish("<alldata><statistic><running_time>1:02:03</running_time><current_session>12</current_session>" +
+                        "<down_speed>1234567 Bytes/s</down_speed><up_speed>12345678 Bytes/s</up_speed>" +
+                        "<listener_error>0</listener_error><old_admin_ui>1</old_admin_ui></statistic></alldata>");
+
+                    Tray.Pump(() => form.Visible && Tray.Get<Label>(form, "label1").Text == "Tiempo activo: 1:02:03");
+                    Assert.Equal("Tiempo activo: 1:02:03", Tray.Get<Label>(form, "label1").Text);
+                    Assert.Equal("Bajada: 1234567 Bytes/s ; Subida: 12345678 Bytes/s ; Sesiones: 12".Substring(0, 63),
+                        Tray.Get<NotifyIcon>(form, "notifyIconTray").Text);
+                    Assert.True(form.Visible);
+                }
+                finally
+                {
+                    Signal(server, "CONT");
+                }
+
+                Assert.Contains("Path: /admin_login.html</p>", Page(form));
             }
         }
 
