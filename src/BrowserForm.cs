@@ -435,7 +435,8 @@ namespace PriraRo
         }
 
         /// <summary>
-        /// Polls the mapping every 50 ms on a pool thread and returns once it yields text. Parsing
+        /// Polls the mapping every 50 ms on a pool thread and returns once it yields text or the
+        /// server is no longer running. Parsing
         /// happens after the await, back on the caller's context. The fields set here decide the UI
         /// mode and port used by StartAdministrator and SetHint.
         /// </summary>
@@ -446,7 +447,7 @@ namespace PriraRo
                 while (true)
                 {
                     string info = ReadFromMapFile();
-                    if (!string.IsNullOrEmpty(info))
+                    if (!string.IsNullOrEmpty(info) || !ServerIsRunning())
                     {
                         return info;
                     }
