@@ -623,11 +623,11 @@ namespace PriraRo
                 {
                     // The old UI gets the language file base name, such as "german". The new UI
                     // gets the menu label.
-                    browser.Load("http://127.0.0.1:" + GetPort() + "/admin_login.html?name=" + str_username + "&lang=" + GetLanguage());
+                    browser.Load("http://127.0.0.1:" + GetPort() + "/admin_login.html?name=" + Uri.EscapeDataString(str_username) + "&lang=" + GetLanguage());
                 }
                 else
                 {
-                    browser.Load("http://127.0.0.1:" + GetPort() + "?name=" + str_username + "&lang=" + GetLanguageDisplay());
+                    browser.Load("http://127.0.0.1:" + GetPort() + "?name=" + Uri.EscapeDataString(str_username) + "&lang=" + GetLanguageDisplay());
                 }
             }
         }
