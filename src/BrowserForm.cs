@@ -436,9 +436,9 @@ namespace PriraRo
 
         /// <summary>
         /// Polls the mapping every 50 ms on a pool thread and returns once it yields text or the
-        /// server is no longer running. Parsing
-        /// happens after the await, back on the caller's context. The fields set here decide the UI
-        /// mode and port used by StartAdministrator and SetHint.
+        /// server is no longer running. Parsing happens after the await, back on the caller's
+        /// context. The fields set here decide the UI mode and port used by StartAdministrator and
+        /// SetHint.
         /// </summary>
         private async Task ReadServerStatus()
         {
