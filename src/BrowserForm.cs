@@ -956,7 +956,7 @@ namespace PriraRo
             {
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.Load(_ProgrameLocation + @"\Tray\settings.xml");
-                return xmlDoc.SelectSingleNode("GUI_Administrator/UseSystemBrowser").InnerText == "1" ? true : false;
+                return xmlDoc.SelectSingleNode("GUI_Administrator/UseSystemBrowser").InnerText == "1";
             }
             catch (Exception)
             {
