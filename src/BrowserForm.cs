@@ -1083,11 +1083,11 @@ namespace PriraRo
                         {
                             // Sessions and listener errors count only when they parse as integers
                             // above zero.
-                            if (int.TryParse(_str_current_session, out int sessionn) && sessionn > 0)
+                            if (int.TryParse(_str_current_session, out int sessions) && sessions > 0)
                             {
                                 notifyIconTray.Icon = Resources.user;
                             }
-                            else if (int.TryParse(_str_listener_error, out int listenerr) && listenerr > 0)
+                            else if (int.TryParse(_str_listener_error, out int listenerErrors) && listenerErrors > 0)
                             {
                                 notifyIconTray.Icon = Resources.occupancy;
                             }
