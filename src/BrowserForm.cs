@@ -485,7 +485,7 @@ namespace PriraRo
                 // one. An empty or non-numeric value keeps the current page and port.
                 if (admin_port != "" && _str_admin_port != admin_port)
                 {
-                    if (int.TryParse(admin_port, out int port))
+                    if (int.TryParse(admin_port, out _))
                     {
                         _str_admin_port = admin_port;
                         if (_str_old_ui == "1")
