@@ -33,7 +33,7 @@ namespace PriraRo
         /// is installed.
         /// </summary>
         private const string MAP_FILENAME = @"Global\{DALMETORSERVER-MAPFILE-4FDE-0575-51D5AEB5BBBF}";
-        private const string MAP_FILENAME2 = @"{DALMETORSERVER-MAPFILE-4FDE-0575-51D5AEB5BBBF}";
+        private const string MAP_FILENAME_LOCAL = @"{DALMETORSERVER-MAPFILE-4FDE-0575-51D5AEB5BBBF}";
 
         [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         private static extern uint RegisterWindowMessage(string lpString);
@@ -726,7 +726,7 @@ namespace PriraRo
                 {
                     // Fallback to the name without the Global\ prefix, tried only when the Global
                     // one is not found.
-                    using (MemoryMappedFile mmf = MemoryMappedFile.OpenExisting(MAP_FILENAME2))
+                    using (MemoryMappedFile mmf = MemoryMappedFile.OpenExisting(MAP_FILENAME_LOCAL))
                     using (MemoryMappedViewStream stream = mmf.CreateViewStream())
                     using (BinaryReader reader = new BinaryReader(stream))
                     {
@@ -758,7 +758,7 @@ namespace PriraRo
 
             if (!ServiceManager.ServiceIsInstalled(SERVICE_NAME))
             {
-                mapFileName = MAP_FILENAME2;
+                mapFileName = MAP_FILENAME_LOCAL;
             }
 
             try
